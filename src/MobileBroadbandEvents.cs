@@ -1,0 +1,6 @@
+using MbnApi;
+
+namespace Selvilio.MobileBroadband
+{
+    internal delegate void MobileBroadbandEventHandler(MobileBroadbandEventArgs args);
+}
