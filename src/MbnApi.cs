@@ -79,4 +79,94 @@ public enum MBN_PIN_TYPE
     MBN_PIN_TYPE_SUBSIDY_LOCK = 10,
 }
 
+[ComImport]
+[Guid("DCBBBAB6-201B-4BBB-AAEE-338E368AF6FA")]
+[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+[TypeIdentifier]
+
+public interface MbnInterfaceManager : IMbnInterfaceManager
+{
+}
+
+[ComImport]
+[Guid("20A26258-6811-4478-AC1D-13324E45E41C")]
+[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+[TypeIdentifier]
+
+public interface MbnDeviceServicesManager : IMbnDeviceServicesManager
+{
+}
+
+[ComImport]
+[Guid("DCBBBAB6-200B-4BBB-AAEE-338E368AF6FA")]
+[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+[TypeIdentifier]
+
+public interface IMbnConnectionContext
+{
+}
+
+[ComImport]
+[Guid("DCBBBAB6-2003-4BBB-AAEE-338E368AF6FA")]
+[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+[TypeIdentifier]
+
+public interface IMbnSignal
+{
+}
+
+[ComImport]
+[Guid("DCBBBAB6-2005-4BBB-AAEE-338E368AF6FA")]
+[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+[TypeIdentifier]
+
+public interface IMbnPinManager
+{
+}
+
+[ComImport]
+[Guid("DCBBBAB6-2007-4BBB-AAEE-338E368AF6FA")]
+[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+[TypeIdentifier]
+
+public interface IMbnPin
+{
+}
+
+[ComImport]
+[Guid("DCBBBAB6-2009-4BBB-AAEE-338E368AF6FA")]
+[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+[TypeIdentifier]
+
+public interface IMbnRegistration
+{
+}
+
+[ComImport]
+[Guid("DCBBBAB6-2017-4BBB-AAEE-338E368AF6FA")]
+[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+[TypeIdentifier]
+
+public interface IMbnServiceActivation
+{
+}
+
+[ComImport]
+[Guid("DCBBBAB6-2020-4BBB-AAEE-338E368AF6FA")]
+[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+[TypeIdentifier]
+
+public interface IMbnMultiCarrier
+{
+}
+
+[ComImport]
+[Guid("DCCCCAB6-201F-4BBB-AAEE-338E368AF6FA")]
+[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+[TypeIdentifier]
+
+public interface IMbnRadio
+{
+}
+
 } // MbnApi

@@ -20,4 +20,14 @@ namespace Selvilio.MobileBroadband
         Task<MobileBroadbandDeviceServiceCommandResult> SendSetCommandAsync(uint commandId, byte[] data);
         void CloseSession();
     }
+
+    public interface IMobileBroadbandDeviceServiceCommandResult
+    {
+        byte[] ResponseData { get; }
+        int StatusCode { get; }
+    }
+
+    public interface IMobileBroadbandDeviceServiceDataSession
+    {
+    }
 }
