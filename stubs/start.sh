@@ -1,0 +1,11 @@
+#!/usr/bin/env bash
+# Stand-in for the Windows service manager: starts the built LService.exe under mono-service (in the background,
+# its PID in LService.lock beside the exe), after setting up here what Windows always has: the Run key that
+# addStartup writes to, in Mono's registry, and the stand-ins in this folder first on PATH.
+set -e
+stubs=$(cd "$(dirname "$0")" && pwd)
+dir=$(cd "${1:-$stubs/../src/bin/Debug/net48}" && pwd)
+mkdir -p "${MONO_REGISTRY_PATH:-/etc/mono/registry}/LocalMachine/software/microsoft/windows/currentversion/run"
+export PATH="$stubs:$PATH"
+cd "$dir"
+mono-service -l:"$dir/LService.lock" -d:"$dir" LService.exe
