@@ -8,4 +8,6 @@ dir=$(cd "${1:-$stubs/../src/bin/Debug/net48}" && pwd)
 mkdir -p "${MONO_REGISTRY_PATH:-/etc/mono/registry}/LocalMachine/software/microsoft/windows/currentversion/run"
 export PATH="$stubs:$PATH"
 cd "$dir"
+# a lock left behind by a service process that died would keep mono-service from starting
+if [ -f LService.lock ] && ! kill -0 "$(cat LService.lock)" 2>/dev/null; then rm LService.lock; fi
 mono-service -l:"$dir/LService.lock" -d:"$dir" LService.exe
