@@ -4,7 +4,7 @@
 # addStartup writes to, in Mono's registry, and the stand-ins in this folder first on PATH.
 set -e
 stubs=$(cd "$(dirname "$0")" && pwd)
-dir=$(cd "${1:-$stubs/../src/bin/Debug/net48}" && pwd)
+dir=$(cd "$stubs/../src/bin/Debug/net48" && pwd)
 mkdir -p "${MONO_REGISTRY_PATH:-/etc/mono/registry}/LocalMachine/software/microsoft/windows/currentversion/run"
 export PATH="$stubs:$PATH"
 cd "$dir"

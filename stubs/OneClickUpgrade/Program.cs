@@ -8,6 +8,6 @@ static class Program
     static void Main(string[] args)
     {
         File.AppendAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "OneClickUpgrade.log"),
-            DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " OneClickUpgrade ran " + string.Join(" ", args) + "\n");
+            DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " OneClickUpgrade ran\n");
     }
 }
