@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using LeService;
 using Microsoft.Win32;
 using Xunit;
@@ -188,6 +189,11 @@ namespace LService.Tests
         {
             Assert.True(runUpdateProcess());
             Assert.Contains("OneClickUpgrade ran", File.ReadAllText(Config("update/OneClickUpgrade.log")));
+
+            // a tool that writes more than a pipe holds to each redirected stream still ends
+            File.WriteAllText(Config("update/OneClickUpgrade.exe"), "#!/bin/sh\nhead -c 200000 /dev/zero; head -c 200000 /dev/zero >&2\n");
+            Process.Start("chmod", "+x " + Config("update/OneClickUpgrade.exe")).WaitForExit();
+            Assert.True(Task.Run(() => runUpdateProcess()).Wait(10000));
         }
     }
 }

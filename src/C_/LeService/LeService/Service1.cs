@@ -617,6 +617,8 @@ namespace LeService
                 return false;
             }
             addLog(string.Format("start version tool success: {0}", process.StartInfo.FileName));
+            process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
             process.WaitForExit();
             return true;
         }
