@@ -2,6 +2,7 @@ using System;
 using System.Reflection;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
+using System.Threading;
 using Selvilio.MobileBroadband;
 using Xunit;
 
@@ -17,6 +18,7 @@ namespace LService.Tests
         public int Status;
         public bool Answers = true;
         public object[] LastCall;
+        public int Requests;
 
         public DeviceServiceDouble() : base(Service.GetType("MbnApi.IMbnDeviceService")) { }
 
@@ -30,13 +32,13 @@ namespace LService.Tests
         {
             var call = (IMethodCallMessage)msg;
             object[] args = call.Args;
-            args[args.Length - 1] = 7u;
+            args[args.Length - 1] = (uint)Interlocked.Increment(ref Requests);
             LastCall = new object[] { call.MethodName, args[0], args[1] };
             if (Answers)
             {
                 object sink = Activator.CreateInstance(Service.GetType("Selvilio.MobileBroadband.MbnDeviceServicesEvent"), true);
                 sink.GetType().GetMethod("On" + call.MethodName + "Complete")
-                    .Invoke(sink, new object[] { GetTransparentProxy(), args[0], Response, Status, 7u });
+                    .Invoke(sink, new object[] { GetTransparentProxy(), args[0], Response, Status, args[args.Length - 1] });
             }
             return new ReturnMessage(null, args, args.Length, call.LogicalCallContext, call);
         }
@@ -69,6 +71,22 @@ namespace LService.Tests
 
             Assert.Null(session.SendQueryCommandAsync(2, new byte[0]).Result);
             Assert.Null(session.SendSetCommandAsync(2, new byte[0]).Result);
+        }
+
+        [Fact]
+        public void AnAnswerToAnotherRequestIsNotTaken()
+        {
+            var modem = new DeviceServiceDouble { Answers = false };
+            var session = modem.OpenSession();
+            var unanswered = new[] { session.SendQueryCommandAsync(2, new byte[0]), session.SendSetCommandAsync(2, new byte[0]) };
+            while (modem.Requests < 2)
+                Thread.Sleep(10);
+
+            modem.Answers = true;
+            Assert.NotNull(session.SendQueryCommandAsync(3, new byte[0]).Result);
+            Assert.NotNull(session.SendSetCommandAsync(3, new byte[0]).Result);
+            Assert.Null(unanswered[0].Result);
+            Assert.Null(unanswered[1].Result);
         }
     }
 }

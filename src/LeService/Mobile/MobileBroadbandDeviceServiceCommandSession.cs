@@ -1,5 +1,7 @@
 using MbnApi;
 using System;
+using System.Collections.Concurrent;
+using System.Linq;
 using System.Threading.Tasks;
 
 namespace Selvilio.MobileBroadband
@@ -21,12 +23,13 @@ namespace Selvilio.MobileBroadband
                 if (_mbnDeviceService != null)
                 {
                     MobileBroadbandEventArgs args = null;
+                    var answers = new ConcurrentQueue<MobileBroadbandEventArgs>();
 
                     MobileBroadbandEventHandler handler = new MobileBroadbandEventHandler((eventArgs) =>
                     {
                         if (eventArgs != null && eventArgs.TypeName == "MbnDeviceServicesEvent" && eventArgs.EventName == "QueryCommand" && eventArgs.Args.Length == 5)
                         {
-                            args = eventArgs;
+                            answers.Enqueue(eventArgs);
                         }
                     });
 
@@ -37,7 +40,7 @@ namespace Selvilio.MobileBroadband
                         _mbnDeviceService.QueryCommand(commandId, data, out uint requestID);
 
                         var now = DateTime.Now;
-                        while (args == null)
+                        while ((args = answers.FirstOrDefault(a => (uint)a.Args[4] == requestID)) == null)
                         {
                             Task.Delay(10);
                             // 2 секунды ожидания
@@ -76,12 +79,13 @@ namespace Selvilio.MobileBroadband
                 if (_mbnDeviceService != null)
                 {
                     MobileBroadbandEventArgs args = null;
+                    var answers = new ConcurrentQueue<MobileBroadbandEventArgs>();
 
                     MobileBroadbandEventHandler handler = new MobileBroadbandEventHandler((eventArgs) =>
                     {
                         if (eventArgs != null && eventArgs.TypeName == "MbnDeviceServicesEvent" && eventArgs.EventName == "SetCommand" && eventArgs.Args.Length == 5)
                         {
-                            args = eventArgs;
+                            answers.Enqueue(eventArgs);
                         }
                     });
 
@@ -92,7 +96,7 @@ namespace Selvilio.MobileBroadband
                         _mbnDeviceService.SetCommand(commandId, data, out uint requestID);
 
                         var now = DateTime.Now;
-                        while (args == null)
+                        while ((args = answers.FirstOrDefault(a => (uint)a.Args[4] == requestID)) == null)
                         {
                             Task.Delay(10);
                             // 2 секунды ожидания
