@@ -35,5 +35,12 @@ namespace MbnApi
             [MethodImpl(MethodImplOptions.InternalCall)]
             get;
         }
+
+        [DispId(8227)]
+        int IsDataSessionOpen
+        {
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            get;
+        }
     }
 }

@@ -36,7 +36,7 @@ namespace Selvilio.MobileBroadband
                 var mbnDeviceService = this.GetDeviceService();
                 if (mbnDeviceService != null)
                 {
-                    if (mbnDeviceService.IsCommandSessionOpen == 0)
+                    if (mbnDeviceService.IsDataSessionOpen == 0)
                     {
                         MobileBroadbandEventArgs args = null;
                         MobileBroadbandEventHandler handler = new MobileBroadbandEventHandler((eventArgs) =>
