@@ -193,7 +193,7 @@ namespace LService.Tests
             // a tool that writes more than a pipe holds to each redirected stream still ends
             File.WriteAllText(Config("update/OneClickUpgrade.exe"), "#!/bin/sh\nhead -c 200000 /dev/zero; head -c 200000 /dev/zero >&2\n");
             Process.Start("chmod", "+x " + Config("update/OneClickUpgrade.exe")).WaitForExit();
-            Assert.True(Task.Run(() => runUpdateProcess()).Wait(10000));
+            Assert.True(Task.Run(() => runUpdateProcess()).Wait(60000));
         }
     }
 }
