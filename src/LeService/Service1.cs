@@ -312,22 +312,22 @@ namespace LeService
             try
             {
                  // 查询主板信息
-                ManagementObjectSearcher searcher1 = new ManagementObjectSearcher("SELECT * FROM Win32_BaseBoard");
-                foreach (ManagementObject obj in searcher1.Get())
+                ManagementObjectSearcher baseBoardSearcher = new ManagementObjectSearcher("SELECT * FROM Win32_BaseBoard");
+                foreach (ManagementObject baseBoard in baseBoardSearcher.Get())
                 {
-                    string product = obj["Product"] as string;
+                    string product = baseBoard["Product"] as string;
                     addLog("BIOS Product: " + product);
 
                     strPcName = product;
 
                     /// 查询 Processor 信息
-                    ManagementObjectSearcher searcher2 = new ManagementObjectSearcher("SELECT * FROM Win32_Processor");
-                     foreach (ManagementObject obj2 in searcher2.Get())
+                    ManagementObjectSearcher processorSearcher = new ManagementObjectSearcher("SELECT * FROM Win32_Processor");
+                     foreach (ManagementObject processor in processorSearcher.Get())
                     {
-                        string productId = obj2["ProcessorID"] as string;
-                        addLog("BIOS Processor ID: " + productId);
+                        string processorId = processor["ProcessorID"] as string;
+                        addLog("BIOS Processor ID: " + processorId);
                         
-                        strPcPlatType = productId;
+                        strPcPlatType = processorId;
                     }
                 }
             }
@@ -919,9 +919,9 @@ namespace LeService
 
         private MobileBroadbandDeviceService getMBMService(string id)
         {
-            Guid CLSID_MbimDeviceServiceManager = new Guid("BDFEE05B-4418-11DD-90ED-001C257CCFF1");
+            Guid CLSID_MbnInterfaceManager = new Guid("BDFEE05B-4418-11DD-90ED-001C257CCFF1");
             var mbnInterfaceManager = (MbnInterfaceManager)Activator.CreateInstance(
-                Marshal.GetTypeFromCLSID(CLSID_MbimDeviceServiceManager));
+                Marshal.GetTypeFromCLSID(CLSID_MbnInterfaceManager));
 
             InitEvent(mbnInterfaceManager);
 
