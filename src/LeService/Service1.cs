@@ -128,7 +128,6 @@ namespace LeService
 
                 addLog("begin is sim card insert...");
                 bool bWait = false;
-                int iWait = 0;
                 while (!isSimCardInsert())
                 {
                     if (!bWait)
@@ -136,7 +135,6 @@ namespace LeService
                         addLog("wait for sim card insert!");
                     }
                     bWait = true;
-                    iWait++;
                     Thread.Sleep(3000);
                 }
                 addLog("is sim card insert success!");
@@ -305,8 +303,6 @@ namespace LeService
          * */
         public bool getPCInfo(out string strPcName, out string strPcPlatType)
         {
-            List<string> results = new List<string>();
-
             strPcName = null;
             strPcPlatType = null;
             try
@@ -411,13 +407,12 @@ namespace LeService
 
         public bool checkDPRConfigMD5()
         {
-            string file = DPR_CONF_FILE;
-            if (!checkFileMD5(file))
+            if (!checkFileMD5(DPR_CONF_FILE))
             {
                 addLog("check DPR Config MD5 failed!");
                 return false;
             }
-            addLog(string.Format("check DPR Config MD5 success: {0}", file));
+            addLog(string.Format("check DPR Config MD5 success: {0}", DPR_CONF_FILE));
             return true;
         }
 
@@ -721,8 +716,7 @@ namespace LeService
 
         protected bool mbimGetCusKey(string key, ref string rs)
         {
-            string strKey = key;
-            byte[] valKey = Encoding.ASCII.GetBytes(strKey);
+            byte[] valKey = Encoding.ASCII.GetBytes(key);
             int lenReq = 4 + valKey.Length;
             byte[] reqKey = BitConverter.GetBytes(valKey.Length);
             byte[] reqData = new byte[lenReq];
@@ -745,7 +739,7 @@ namespace LeService
             byte[] keyRData = new byte[iEndKey - iBeginKey];
             Array.Copy(rData, iBeginKey, keyRData, 0, iEndKey - iBeginKey);
             string val = Encoding.ASCII.GetString(keyRData);
-            if (strKey != val)
+            if (key != val)
             {
                 return false;
             }
@@ -756,18 +750,15 @@ namespace LeService
                 int iEndVal = iBeginVal + iLenVal;
                 byte[] valRData = new byte[iEndVal - iBeginVal];
                 Array.Copy(rData, iBeginVal, valRData, 0, iEndVal - iBeginVal);
-                string valVal = Encoding.ASCII.GetString(valRData);
-                rs = valVal;
+                rs = Encoding.ASCII.GetString(valRData);
             }
             return true;
         }
 
         public bool mbimSetCusKey(string key, string val)
         {
-            string strKey = key;
-            string strVal = val;
-            byte[] byteKey = Encoding.ASCII.GetBytes(strKey);
-            byte[] byteVal = Encoding.ASCII.GetBytes(strVal);
+            byte[] byteKey = Encoding.ASCII.GetBytes(key);
+            byte[] byteVal = Encoding.ASCII.GetBytes(val);
             int lenKey = 4 + byteKey.Length;
             int lenVal = 4 + byteVal.Length;
 
@@ -928,7 +919,7 @@ namespace LeService
             Array interfaceArray = null;
             try
             {
-                interfaceArray = ((IMbnInterfaceManager)mbnInterfaceManager).GetInterfaces();
+                interfaceArray = mbnInterfaceManager.GetInterfaces();
             }
             catch (Exception ex)
             {
@@ -963,53 +954,43 @@ namespace LeService
 
             var connectionId = typeof(IMbnConnectionContextEvents).GUID;
             cpc.FindConnectionPoint(ref connectionId, out icp);
-            IMbnConnectionContextEvents ie1 = new MbnConnectionContextEvent();
-            icp.Advise(ie1, out cookie);
+            icp.Advise(new MbnConnectionContextEvent(), out cookie);
 
             connectionId = typeof(IMbnInterfaceEvents).GUID;
             cpc.FindConnectionPoint(ref connectionId, out icp);
-            IMbnInterfaceEvents ie2 = new MbnInterfaceEvent();
-            icp.Advise(ie2, out cookie);
+            icp.Advise(new MbnInterfaceEvent(), out cookie);
 
             connectionId = typeof(IMbnInterfaceManagerEvents).GUID;
             cpc.FindConnectionPoint(ref connectionId, out icp);
-            IMbnInterfaceManagerEvents ie3 = new MbnInterfaceManagerEvent();
-            icp.Advise(ie3, out cookie);
+            icp.Advise(new MbnInterfaceManagerEvent(), out cookie);
 
             connectionId = typeof(IMbnMultiCarrierEvents).GUID;
             cpc.FindConnectionPoint(ref connectionId, out icp);
-            IMbnMultiCarrierEvents ie4 = new MbnMultiCarrierEvent();
-            icp.Advise(ie4, out cookie);
+            icp.Advise(new MbnMultiCarrierEvent(), out cookie);
 
             connectionId = typeof(IMbnPinEvents).GUID;
             cpc.FindConnectionPoint(ref connectionId, out icp);
-            IMbnPinEvents ie5 = new MbnPinEvent();
-            icp.Advise(ie5, out cookie);
+            icp.Advise(new MbnPinEvent(), out cookie);
 
             connectionId = typeof(IMbnPinManagerEvents).GUID;
             cpc.FindConnectionPoint(ref connectionId, out icp);
-            IMbnPinManagerEvents ie6 = new MbnPinManagerEvent();
-            icp.Advise(ie6, out cookie);
+            icp.Advise(new MbnPinManagerEvent(), out cookie);
 
             connectionId = typeof(IMbnRadioEvents).GUID;
             cpc.FindConnectionPoint(ref connectionId, out icp);
-            IMbnRadioEvents ie7 = new MbnRadioEvent();
-            icp.Advise(ie7, out cookie);
+            icp.Advise(new MbnRadioEvent(), out cookie);
 
             connectionId = typeof(IMbnRegistrationEvents).GUID;
             cpc.FindConnectionPoint(ref connectionId, out icp);
-            IMbnRegistrationEvents ie8 = new MbnRegistrationEvent();
-            icp.Advise(ie8, out cookie);
+            icp.Advise(new MbnRegistrationEvent(), out cookie);
 
             connectionId = typeof(IMbnServiceActivationEvents).GUID;
             cpc.FindConnectionPoint(ref connectionId, out icp);
-            IMbnServiceActivationEvents ie9 = new MbnServiceActivationEvent();
-            icp.Advise(ie9, out cookie);
+            icp.Advise(new MbnServiceActivationEvent(), out cookie);
 
             connectionId = typeof(IMbnSignalEvents).GUID;
             cpc.FindConnectionPoint(ref connectionId, out icp);
-            IMbnSignalEvents ie10 = new MbnSignalEvent();
-            icp.Advise(ie10, out cookie);
+            icp.Advise(new MbnSignalEvent(), out cookie);
         }
 
         protected bool setRegisterLocalKey(string strPath, string strKey, string strVal)
@@ -1158,7 +1139,7 @@ namespace LeService
 
         protected bool runForPass(int count, Func<bool> cb, int msTimeout = 0)
         {
-            for (int i = 0, j = count; i < j; ++ i)
+            for (int i = 0; i < count; ++ i)
             {
                 if (cb())
                 {

@@ -155,38 +155,23 @@ namespace Selvilio.MobileBroadband
     {
         public void OnEnableComplete(IMbnPin pin, ref MBN_PIN_INFO pinInfo, uint requestID, int status)
         {
-            var pinState = pinInfo.pinState;
-            var pinType = pinInfo.pinType;
-            var attemptsRemaining = pinInfo.attemptsRemaining;
-            MobileBroadbandChannels.Publish(new MobileBroadbandEventArgs(nameof(MbnPinEvent), "Enable", new object[] { pin, pinState, pinType, attemptsRemaining, requestID, status }));
+            MobileBroadbandChannels.Publish(new MobileBroadbandEventArgs(nameof(MbnPinEvent), "Enable", new object[] { pin, pinInfo.pinState, pinInfo.pinType, pinInfo.attemptsRemaining, requestID, status }));
         }
         public void OnDisableComplete(IMbnPin pin, ref MBN_PIN_INFO pinInfo, uint requestID, int status)
         {
-            var pinState = pinInfo.pinState;
-            var pinType = pinInfo.pinType;
-            var attemptsRemaining = pinInfo.attemptsRemaining;
-            MobileBroadbandChannels.Publish(new MobileBroadbandEventArgs(nameof(MbnPinEvent), "Disable", new object[] { pin, pinState, pinType, attemptsRemaining, requestID, status }));
+            MobileBroadbandChannels.Publish(new MobileBroadbandEventArgs(nameof(MbnPinEvent), "Disable", new object[] { pin, pinInfo.pinState, pinInfo.pinType, pinInfo.attemptsRemaining, requestID, status }));
         }
         public void OnEnterComplete(IMbnPin pin, ref MBN_PIN_INFO pinInfo, uint requestID, int status)
         {
-            var pinState = pinInfo.pinState;
-            var pinType = pinInfo.pinType;
-            var attemptsRemaining = pinInfo.attemptsRemaining;
-            MobileBroadbandChannels.Publish(new MobileBroadbandEventArgs(nameof(MbnPinEvent), "Enter", new object[] { pin, pinState, pinType, attemptsRemaining, requestID, status }));
+            MobileBroadbandChannels.Publish(new MobileBroadbandEventArgs(nameof(MbnPinEvent), "Enter", new object[] { pin, pinInfo.pinState, pinInfo.pinType, pinInfo.attemptsRemaining, requestID, status }));
         }
         public void OnChangeComplete(IMbnPin pin, ref MBN_PIN_INFO pinInfo, uint requestID, int status)
         {
-            var pinState = pinInfo.pinState;
-            var pinType = pinInfo.pinType;
-            var attemptsRemaining = pinInfo.attemptsRemaining;
-            MobileBroadbandChannels.Publish(new MobileBroadbandEventArgs(nameof(MbnPinEvent), "Change", new object[] { pin, pinState, pinType, attemptsRemaining, requestID, status }));
+            MobileBroadbandChannels.Publish(new MobileBroadbandEventArgs(nameof(MbnPinEvent), "Change", new object[] { pin, pinInfo.pinState, pinInfo.pinType, pinInfo.attemptsRemaining, requestID, status }));
         }
         public void OnUnblockComplete(IMbnPin pin, ref MBN_PIN_INFO pinInfo, uint requestID, int status)
         {
-            var pinState = pinInfo.pinState;
-            var pinType = pinInfo.pinType;
-            var attemptsRemaining = pinInfo.attemptsRemaining;
-            MobileBroadbandChannels.Publish(new MobileBroadbandEventArgs(nameof(MbnPinEvent), "Unblock", new object[] { pin, pinState, pinType, attemptsRemaining, requestID, status }));
+            MobileBroadbandChannels.Publish(new MobileBroadbandEventArgs(nameof(MbnPinEvent), "Unblock", new object[] { pin, pinInfo.pinState, pinInfo.pinType, pinInfo.attemptsRemaining, requestID, status }));
         }
     }
 
